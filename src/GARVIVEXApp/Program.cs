@@ -28,6 +28,8 @@ namespace GARVIVEX
             frm = new FormMain();
 
             Application.Run(frm);
+
+            notifyIcon.Dispose();
         }
 
         // context menu setup
