@@ -11,7 +11,7 @@ build:
 	dotnet build -v q tests
 
 test: build
-	$(STANDINS) xvfb-run -a mono $(RUNNER) tests/bin/Debug/net48/GARVIVEX.Tests.dll
+	$(STANDINS) xvfb-run -a mono $(RUNNER) tests/bin/Debug/net48/GARVIVEX.Tests.dll < /dev/null
 
 run: build start
 
