@@ -52,7 +52,7 @@ namespace GARVIVEX
             return menu;
         }
 
-        #region public void __ContextMenu_Events
+        #region ContextMenu Events
       
         // context menu event-handlers
         // diplay the form
@@ -71,9 +71,9 @@ namespace GARVIVEX
 
       private static void Settings_Click(object sender, EventArgs e)
         {
-            GARVIVEX.FormConfig f2 = new GARVIVEX.FormConfig();
+            FormConfig formConfig = new FormConfig();
 
-            f2.Show();
+            formConfig.Show();
            
         }
 
