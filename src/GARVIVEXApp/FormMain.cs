@@ -263,7 +263,7 @@ namespace GARVIVEX
         
 
 
-        private void OnDeviceMsg( IntPtr wParam , IntPtr Lparam)
+        private void OnDeviceMsg( IntPtr wParam , IntPtr lParam)
         {
             int wOther = 0;
             int wLine  = 0;
@@ -286,9 +286,9 @@ namespace GARVIVEX
                     break;
                 }
                 case MCU_BACKSTATE:  //返回话机状态
-                    int ntest = Lparam.ToInt32();
+                    int nState = lParam.ToInt32();
 
-                    switch (ntest)
+                    switch (nState)
                     {
                         case HKONSTATEPRA:
                         case HKONSTATEPRB:
