@@ -214,28 +214,21 @@ namespace GARVIVEX
         {  
             //format the outgoing string to SBA-100 STD
 
-                String message_part_1 = "";
-                String message_part_2 = "";
-                String message_part_3 = "";
-                String message_part_4 = "";
-
-
-
                 DateTime dateTime = DateTime.Now;
 
-                message_part_1 = "DATE ";
+                String message_part_1 = "DATE ";
                 message_part_1 += dateTime.ToString("MMdd");
                 message_part_1 += "\n\r";
 
-                message_part_2 = "TIME ";
+                String message_part_2 = "TIME ";
                 message_part_2 += dateTime.ToString("HHmm");
                 message_part_2 += "\n\r";
 
-                message_part_3 = "NMBR ";
+                String message_part_3 = "NMBR ";
                 message_part_3 +=   nmbr;
                 message_part_3 += "\n\r";
 
-                message_part_4 = "EVNT ";
+                String message_part_4 = "EVNT ";
                 message_part_4 +=   evnt;
                 message_part_4 += "\n\r";
 
@@ -265,10 +258,8 @@ namespace GARVIVEX
 
         private void OnDeviceMsg( IntPtr wParam , IntPtr lParam)
         {
-            int wOther = 0;
-            int wLine  = 0;
-            wOther = wParam.ToInt32() % (0x10000);
-            wLine  = wParam.ToInt32() / (0x10000);
+            int wOther = wParam.ToInt32() % (0x10000);
+            int wLine  = wParam.ToInt32() / (0x10000);
 
             switch (wOther)
             {
